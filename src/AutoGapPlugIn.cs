@@ -8,7 +8,6 @@ using System.Xml;
 using Valmebex.Utilities;
 
 using DalleRex.CommonData;
-using DalleRex.Function;
 using DalleRex.PlugIn;
 using DalleRex.DataBaseLibrary;
 using DalleRex.Messages;

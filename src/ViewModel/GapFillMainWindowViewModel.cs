@@ -2,6 +2,7 @@ using GapFillUI.Model;
 using Valmebex.MVVM;
 using DalleRex.CommonData;
 using DalleRex.GapFill;
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Xunit;
+
+namespace DalleRex.GapFillUI.Tests
+{
+    /// <summary>
+    /// The scheduled gap fill, started by the stand-in host.
+    /// </summary>
+    public class ScheduleTests
+    {
+        static readonly string DueDaily = TestDatabase.Settings("1.00:00:00", TestDatabase.Today.AddDays(-2), "7.00:00:00");
+
+        static string[] Messages(TestDatabase a_Database)
+        {
+            return a_Database.Output.ToString().Split('\n').Where(p => p.StartsWith("message: ")).Select(p => p.Trim()).ToArray();
+        }
+
+        [Fact]
+        public void DueEntryAsksForItsGaps_ThenSavesItsNextRunAndTheMessagesSent()
+        {
+            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily));
+            database.Start();
+
+            Assert.True(TestDatabase.WaitFor(() => database.Config("AutoGapStatistics").HasChildNodes && database.Config("AutoGapFill").HasAttribute("lastscanned")));
+            database.Host.Run(new StringReader(""));
+            Assert.Equal(new[] { string.Format("message: Reservoir, 5550101, Level, {0}, {1}", TestDatabase.Day(-4), TestDatabase.Day(-3)) }, Messages(database));
+            XmlElement settings = (XmlElement)database.Config("AutoGapFill").SelectSingleNode("AutoGapObject/AutoGapSettings");
+            Assert.Equal(TestDatabase.Today.AddDays(1).ToString(System.Globalization.DateTimeFormatInfo.InvariantInfo), settings.GetAttribute("scantime"));
+            XmlElement sent = (XmlElement)database.Config("AutoGapStatistics").SelectSingleNode("AutoGapObject[@description='Reservoir']/Sent");
+            Assert.Equal("1", sent.GetAttribute("messages"));
+        }
+    }
+}
