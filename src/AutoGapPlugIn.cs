@@ -429,7 +429,7 @@ namespace DalleRex.GapFillUI
 		}
 
 		private void CheckAutoGapFillThread(){
-			// After Term or a disable, no scheduling happens.
+			// After Term, no scheduling happens.
 			if (m_Exit)
 				return;
 			if (m_WaitingList != null)
@@ -454,8 +454,7 @@ namespace DalleRex.GapFillUI
 					return;
 				}
 				// Selected entries whose parent settings allow a run are grouped by time until
-				// due. Last() takes the group of the last key added, and only that group is
-				// queued.
+				// due, and only the group due first is queued.
 				var closestTimelessGap =  
 					(from p in m_gapFillCore.SettingsList
 					 where p.Selected == true && m_gapFillCore.GetParentSettings(p)
@@ -463,15 +462,15 @@ namespace DalleRex.GapFillUI
 
 				if (closestTimelessGap.Count > 0)
 				{
-					var groupedItems = closestTimelessGap.Last();
+					var groupedItems = closestTimelessGap.OrderBy(p => p.Key).First();
 					m_WaitingList.AddRange(groupedItems);
 					// The period of -1 makes the timer fire once; each run re-arms it through
 					// SaveSettings.
 					m_AutoGapScheduleTimer.Change(groupedItems.Key, new TimeSpan(-1));
 				}
 			}
-			else
-				m_Exit = true;
+			else if (m_AutoGapScheduleTimer != null)
+				m_AutoGapScheduleTimer.Change(-1, -1);
 
 		}
 

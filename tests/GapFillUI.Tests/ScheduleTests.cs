@@ -32,5 +32,30 @@ namespace DalleRex.GapFillUI.Tests
             XmlElement sent = (XmlElement)database.Config("AutoGapStatistics").SelectSingleNode("AutoGapObject[@description='Reservoir']/Sent");
             Assert.Equal("1", sent.GetAttribute("messages"));
         }
+
+        [Fact]
+        public void EntryDueFirstRunsFirst()
+        {
+            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily)
+                + TestDatabase.Entry("Lake", "Site", true, TestDatabase.Settings("1.00:00:00", TestDatabase.Today.AddDays(1), "7.00:00:00")));
+            database.Start();
+
+            Assert.True(TestDatabase.WaitFor(() => Messages(database).Length > 0));
+            database.Host.Run(new StringReader(""));
+            Assert.All(Messages(database), p => Assert.StartsWith("message: Reservoir", p));
+        }
+
+        [Fact]
+        public void EntriesFoundWhenTheDatabaseIsBuiltAgainAreScheduled()
+        {
+            TestDatabase database = new TestDatabase(null);
+            database.Start();
+            database.WriteConfig(TestDatabase.Entry("Lake", "Site", true, DueDaily));
+            ((DataBaseLibrary.DataBase)database.Host.GetAppInfo().Database).Build();
+
+            Assert.True(TestDatabase.WaitFor(() => Messages(database).Length > 0));
+            database.Host.Run(new StringReader(""));
+            Assert.Equal(new[] { string.Format("message: Lake, 5550102, Depth, {0}, ", TestDatabase.Day(-2)) }, Messages(database).Select(p => p.Substring(0, p.LastIndexOf(' ') + 1)));
+        }
     }
 }
