@@ -118,11 +118,22 @@ namespace DalleRex.DataBaseLibrary
                 OnRenamePWObjectEventHandler(this, new RenamePWObjectEventArgs(a_PWObject));
         }
 
+        /// <summary>
+        /// Removes the object and tells the plug-ins of it and of each object under it, which leave
+        /// the database with it.
+        /// </summary>
         public void Remove(PWObject a_PWObject)
         {
             a_PWObject.Parent.Children.Remove(a_PWObject);
+            RaiseRemoved(a_PWObject);
+        }
+
+        private void RaiseRemoved(PWObject a_PWObject)
+        {
             if (OnRemovePWObjectEventHandler != null)
                 OnRemovePWObjectEventHandler(this, new PWObjectEventArgs(a_PWObject));
+            foreach (PWObject child in a_PWObject.Children)
+                RaiseRemoved(child);
         }
 
         /// <summary>

@@ -58,10 +58,15 @@ namespace DalleRex.GapFillUI.Tests
         public void RenamedAndRemovedObjectsAreFollowedInTheSavedSettings()
         {
             string settings = TestDatabase.Settings("1.00:00:00", TestDatabase.Today.AddDays(1), "7.00:00:00");
-            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, settings) + TestDatabase.Entry("Lake", "Site", true, settings));
+            string entries = TestDatabase.Entry("Reservoir", "Site", true, settings) + TestDatabase.Entry("Lake", "Site", true, null) + TestDatabase.Entry("North", "Subnet", true, settings);
+            TestDatabase database = new TestDatabase(entries);
             database.Start().Run(new StringReader("rename Reservoir Basin\nremove Lake"));
+            Assert.Equal(new[] { "Basin", "North" }, database.Config("AutoGapFill").ChildNodes.Cast<XmlElement>().Select(p => p.GetAttribute("description")));
 
-            Assert.Equal(new[] { "Basin" }, database.Config("AutoGapFill").ChildNodes.Cast<XmlElement>().Select(p => p.GetAttribute("description")));
+            // Removing a subnet drops the entries of the sites under it too, so building again loads cleanly.
+            database.WriteConfig(entries);
+            database.Start().Run(new StringReader("remove North\nbuild"));
+            Assert.Empty(database.Config("AutoGapFill").ChildNodes);
         }
     }
 }
