@@ -34,13 +34,13 @@ namespace GapFillUI.Model
         #region ICommand Members
 
         /// <summary>
-        /// Never raised: the view models hand out a new command on each read, and the view asks
-        /// CanExecute when it binds one.
+        /// Raised with WPF's CommandManager.RequerySuggested, so that the view asks CanExecute again
+        /// when the state that it rests on may have changed.
         /// </summary>
         public event EventHandler CanExecuteChanged
         {
-            add { }
-            remove { }
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
         }
 
         public bool CanExecute(object parameter)
