@@ -49,7 +49,7 @@ namespace DalleRex.GapFillUI.Tests
             Assert.Equal(1, items("Level", ObjectType.LoggingFunction));
 
             database.Host.Run(new StringReader("menu click\ncontext Reservoir click\ncontext Pump click"));
-            string output = database.Output.ToString();
+            string output = database.Printed();
             Assert.Contains("menu: Gap Fill Settings > Auto Gap Fill Settings", output);
             Assert.Equal(2, output.Split('\n').Count(p => p.StartsWith("The plug-in's form can't open here")));
         }

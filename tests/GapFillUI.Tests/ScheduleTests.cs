@@ -15,7 +15,7 @@ namespace DalleRex.GapFillUI.Tests
 
         static string[] Messages(TestDatabase a_Database)
         {
-            return a_Database.Output.ToString().Split('\n').Where(p => p.StartsWith("message: ")).Select(p => p.Trim()).ToArray();
+            return a_Database.Printed().Split('\n').Where(p => p.StartsWith("message: ")).Select(p => p.Trim()).ToArray();
         }
 
         [Fact]
@@ -24,11 +24,13 @@ namespace DalleRex.GapFillUI.Tests
             TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily));
             database.Start();
 
-            Assert.True(TestDatabase.WaitFor(() => database.Config("AutoGapStatistics").HasChildNodes && database.Config("AutoGapFill").HasAttribute("lastscanned")));
+            // SaveSettings writes lastscanned before the entries: wait for the moved-on scantime itself.
+            string nextRun = TestDatabase.Today.AddDays(1).ToString(System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            Func<XmlElement> settings = () => (XmlElement)database.Config("AutoGapFill").SelectSingleNode("AutoGapObject/AutoGapSettings");
+            Assert.True(TestDatabase.WaitFor(() => database.Config("AutoGapStatistics").HasChildNodes && settings().GetAttribute("scantime") == nextRun));
             database.Host.Run(new StringReader(""));
             Assert.Equal(new[] { string.Format("message: Reservoir, 5550101, Level, {0}, {1}", TestDatabase.Day(-4), TestDatabase.Day(-3)) }, Messages(database));
-            XmlElement settings = (XmlElement)database.Config("AutoGapFill").SelectSingleNode("AutoGapObject/AutoGapSettings");
-            Assert.Equal(TestDatabase.Today.AddDays(1).ToString(System.Globalization.DateTimeFormatInfo.InvariantInfo), settings.GetAttribute("scantime"));
+            Assert.Equal(nextRun, settings().GetAttribute("scantime"));
             XmlElement sent = (XmlElement)database.Config("AutoGapStatistics").SelectSingleNode("AutoGapObject[@description='Reservoir']/Sent");
             Assert.Equal("1", sent.GetAttribute("messages"));
         }

@@ -5,6 +5,11 @@ using System.Threading;
 using System.Xml;
 using DalleRex.Host;
 using Valmebex.Utilities;
+using Xunit;
+
+// Each StandInHost makes its main Form on the test's thread, and libgdiplus takes no text layout
+// from two threads at once: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DalleRex.GapFillUI.Tests
 {
@@ -17,11 +22,14 @@ namespace DalleRex.GapFillUI.Tests
     {
         public static readonly DateTime Today = DateTime.Today;
         public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        public readonly StringWriter Output = new StringWriter();
+        // What the host prints, through the synchronized writer that the host writes with.
+        private readonly StringWriter m_Printed = new StringWriter();
+        public readonly TextWriter Output;
         public StandInHost Host;
 
         public TestDatabase(string a_Entries)
         {
+            Output = TextWriter.Synchronized(m_Printed);
             Directory.CreateDirectory(Folder);
             File.WriteAllText(DatabaseFile, string.Format(
 @"<Database allowed='LoggerA'><Object name='Network' type='Root'><Object name='Server1' type='Server'><Object name='North' type='Subnet'>
@@ -70,6 +78,17 @@ namespace DalleRex.GapFillUI.Tests
         public XmlElement Config(string a_Element)
         {
             return new ConfigFile(Folder).GetXMLElement(a_Element);
+        }
+
+        /// <summary>
+        /// What the host has printed so far, read under the lock that its writes take.
+        /// </summary>
+        public string Printed()
+        {
+            lock (Output)
+            {
+                return m_Printed.ToString();
+            }
         }
 
         public StandInHost Start()
