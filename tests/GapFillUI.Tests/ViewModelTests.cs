@@ -26,7 +26,9 @@ namespace DalleRex.GapFillUI.Tests
             m_Core.UpdateLoggerList(new[] { "LoggerA" });
             m_Core.SettingsList.Add(new AutoGapSettings { PwSettingsObject = db.FindObject("Lake", ObjectType.Site, null, false), Selected = true });
             m_Window = new GapFillMainWindowViewModel(m_Core, db.FindObject("Reservoir", ObjectType.Site, null, false), m_Database.Host.PlugIn);
-            Assert.True(TestDatabase.WaitFor(() => m_Window.MainSettings.ItemIsSelected));
+            // GapFillTreeHasItems is the last thing the window's start-up work sets, after the
+            // settings and report panels of the selected root are filled.
+            Assert.True(TestDatabase.WaitFor(() => m_Window.GapFillTreeHasItems));
             m_North = Child(Child(m_Window.AutoGapFillTree.DatabaseRoot[0], "Server1"), "North");
         }
 
