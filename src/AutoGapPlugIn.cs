@@ -241,6 +241,17 @@ namespace DalleRex.GapFillUI
 
         #endregion Interface IPlugBI
 
+		/// <summary>
+		/// The gap-fill core that the settings window fills gaps through.
+		/// </summary>
+		public GapFillCore GapFillCore
+		{
+			get
+			{
+				return m_gapFillCore;
+			}
+		}
+
 		// WARNING!!!!!!!!WARNING!!!!!!!!WARNING!!!!!!!!WARNING!!!!!!!!WARNING!!!!!!!!
 		//This function may only be called DIRECTLY after DataBase Initialization. otherwise the connection won't be made.
 		public void LoadSettings()
@@ -253,9 +264,9 @@ namespace DalleRex.GapFillUI
 			XmlNodeList AutoGapElements = XMLInfo.GetXMLChildNodes(XML_AUTO_GAP_FILL);
 			if (AutoGapElements != null)
 			{
-				// Each element becomes one AutoGapSettings. A missing parent or description leaves
-				// the object null, and a missing settings child marks the entry as using its
-				// parent's settings.
+				// Each element becomes one AutoGapSettings; one whose object the database no longer
+				// holds is dropped, as a removed object's entry is. A missing settings child marks
+				// the entry as using its parent's settings.
 				foreach (XmlElement node in AutoGapElements)
 				{
 					ObjectType parentType = new ObjectType();
@@ -333,6 +344,8 @@ namespace DalleRex.GapFillUI
 						}
 					}
 					
+					if (objPWObject == null)
+						continue;
 					AutoGapSettings settingsNode = new AutoGapSettings(scanCicle, scanTime, scanScope, objPWObject, !ParentSettings);
 					settingsNode.Selected = Enabled;
 					m_gapFillCore.SettingsList.Add(settingsNode);
@@ -476,14 +489,17 @@ namespace DalleRex.GapFillUI
 
 		private TimeSpan CalculateTimeout(AutoGapSettings objSettings)
 		{
-			// A start time already past adds one period. Example: start 08:00, now 09:00, period 2
-			// h gives -1 h + 2 h = 1 h. If that is still past, zero means run now.
+			// A start time already past adds whole periods up to the first run after now. Example:
+			// start 08:00, now 11:00, period 2 h gives -3 h + 2 * 2 h = 1 h. Only a zero period
+			// leaves it past, and zero means run now. The timer drops what is under a millisecond,
+			// so the timeout is rounded up to one: fired early, the run would leave the starting
+			// time as it is and run again at once.
 			long ticks = objSettings.StartingTime.Ticks - DateTime.Now.Ticks;
-			if (objSettings.StartingTime < DateTime.Now) // the next run is one period after the starting time
-				ticks += objSettings.Frequency.Ticks;
+			if (objSettings.StartingTime < DateTime.Now && objSettings.Frequency.Ticks > 0) // the next run is whole periods after the starting time
+				ticks += (-ticks / objSettings.Frequency.Ticks + 1) * objSettings.Frequency.Ticks;
 			if (ticks <= 0)
 				return TimeSpan.Zero;
-			return new TimeSpan(ticks);
+			return new TimeSpan((ticks + TimeSpan.TicksPerMillisecond - 1) / TimeSpan.TicksPerMillisecond * TimeSpan.TicksPerMillisecond);
 		}
 
 
@@ -514,10 +530,9 @@ namespace DalleRex.GapFillUI
 			else
 			{
 				// Only one five-minute timer exists at once; when it fires, m_ConnectionFailed
-				// switches scheduling to the 30-minute retry.
-				if (m_AttemptsToConnect == null)
+				// switches scheduling to the 30-minute retry, until a run connects.
+				if (m_AttemptsToConnect == null && !m_ConnectionFailed)
 				{
-					m_ConnectionFailed = false;
 					m_AttemptsToConnect = new System.Threading.Timer(UnableToConnect, null, TimeSpan.FromMinutes(5), new System.TimeSpan(-1));
 				}
 				CheckAutoGapFillThread();

@@ -12,7 +12,7 @@ namespace DalleRex.GapFillUI
     {
         /// <summary>
         /// Created with only the plug-in when the one-argument constructor is used; the gap-fill
-        /// core and preselected object then stay null.
+        /// core is then the plug-in's, and the preselected object stays null.
         /// </summary>
         private AutoGapPlugIn m_SourcePlugin;
         private GapFillCore m_objGapFill;
@@ -20,7 +20,7 @@ namespace DalleRex.GapFillUI
         private ViewModel.GapFillMainWindowViewModel m_mainViewModel;
 
         public GapFillUIForm(AutoGapPlugIn objSourcePlugIn)
-            : this(objSourcePlugIn, null, null)
+            : this(objSourcePlugIn, objSourcePlugIn.GapFillCore, null)
         {
         }
 

@@ -31,11 +31,13 @@ namespace DalleRex.GapFillUI.ViewModel
 
         /// <summary>
         /// Each call adds one more root. Building the root fills m_ItemsToUpdate through the
-        /// callback, so saved settings can only be applied after the Add.
+        /// callback, so saved settings can only be applied after the Add, and only to that root's
+        /// nodes.
         /// </summary>
         public void PopulateTree(GapFillCore a_GapFillCore, Action<DatabaseItemViewModel> UpdateSupportVM)
         {
             SelectedDatabase = a_GapFillCore.LocalDatabase;
+            m_ItemsToUpdate.Clear();
             Action<DatabaseItemViewModel> AssignSettingsDelegate = AssignExistingSettings;            
             DatabaseRoot.Add(new RootViewModel(SelectedDatabase.RootPWObject, UpdateSupportVM, AssignSettingsDelegate, a_GapFillCore));            
             if (m_ItemsToUpdate.Count > 0)

@@ -300,8 +300,8 @@ namespace DalleRex.GapFillUI.ViewModel
             List< AutoGapSettings> GapFillSettings = new List<AutoGapSettings>();
             foreach(DatabaseItemViewModel selectedItem in this.GapFillTree.SelectedItems)
             {
-                // The Selected flag here takes the node's tree selection, not its check box.
-                selectedItem.GapSettings.Selected = selectedItem.IsSelected;
+                // The Selected flag takes the node's check box, as when the settings are saved.
+                selectedItem.GapSettings.Selected = selectedItem.IsChecked;
                 GapFillSettings.Add(selectedItem.GapSettings);
             }
             // Raised without a null check, so a handler must be attached before the command runs.

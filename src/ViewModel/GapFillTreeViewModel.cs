@@ -14,7 +14,7 @@ namespace DalleRex.GapFillUI.ViewModel
             DatabaseRoot = new ObservableCollection<DatabaseItemViewModel>();
             if (a_selectedItems.Count > 0)
             {
-                DatabaseRoot.Add(new DatabaseItemViewModel(a_selectedItems[0], a_selectedItems[0].ParentItemViewModel));
+                DatabaseRoot.Add(new RootViewModel(a_selectedItems[0], a_selectedItems[0].ParentItemViewModel));
             }
         }
 

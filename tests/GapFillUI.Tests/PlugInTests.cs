@@ -19,7 +19,8 @@ namespace DalleRex.GapFillUI.Tests
         {
             string entries = TestDatabase.Entry("Network", "Root", true, TestDatabase.Settings("12:00:00", TestDatabase.Today.AddDays(1).AddHours(6), "10.00:00:00"))
                 + TestDatabase.Entry("Level", "LoggingFunction", false, null, "Reservoir");
-            TestDatabase database = new TestDatabase(entries);
+            // The entry of an object that the database no longer holds is dropped.
+            TestDatabase database = new TestDatabase(entries + TestDatabase.Entry("Gone", "Site", false, null));
             database.Start().PlugIn.SaveSettings();
             database.Host.Run(new StringReader(""));
 

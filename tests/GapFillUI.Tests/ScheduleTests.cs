@@ -11,7 +11,16 @@ namespace DalleRex.GapFillUI.Tests
     /// </summary>
     public class ScheduleTests
     {
-        static readonly string DueDaily = TestDatabase.Settings("1.00:00:00", TestDatabase.Today.AddDays(-2), "7.00:00:00");
+        /// <summary>
+        /// Daily settings whose starting time lies two days back, at the whole second that comes
+        /// three to four seconds from now: the next run.
+        /// </summary>
+        static string DueDaily(out DateTime a_NextRun)
+        {
+            DateTime soon = DateTime.Now.AddSeconds(4);
+            a_NextRun = soon.AddTicks(-(soon.Ticks % TimeSpan.TicksPerSecond));
+            return TestDatabase.Settings("1.00:00:00", a_NextRun.AddDays(-2), "7.00:00:00");
+        }
 
         static string[] Messages(TestDatabase a_Database)
         {
@@ -21,15 +30,19 @@ namespace DalleRex.GapFillUI.Tests
         [Fact]
         public void DueEntryAsksForItsGaps_ThenSavesItsNextRunAndTheMessagesSent()
         {
-            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily));
+            DateTime due;
+            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily(out due)));
             database.Start();
 
             // SaveSettings writes lastscanned before the entries: wait for the moved-on scantime itself.
-            string nextRun = TestDatabase.Today.AddDays(1).ToString(System.Globalization.DateTimeFormatInfo.InvariantInfo);
+            string nextRun = due.AddDays(1).ToString(System.Globalization.DateTimeFormatInfo.InvariantInfo);
             Func<XmlElement> settings = () => (XmlElement)database.Config("AutoGapFill").SelectSingleNode("AutoGapObject/AutoGapSettings");
             Assert.True(TestDatabase.WaitFor(() => database.Config("AutoGapStatistics").HasChildNodes && settings().GetAttribute("scantime") == nextRun));
             database.Host.Run(new StringReader(""));
             Assert.Equal(new[] { string.Format("message: Reservoir, 5550101, Level, {0}, {1}", TestDatabase.Day(-4), TestDatabase.Day(-3)) }, Messages(database));
+            // It ran once, at its time: not at once for a starting time periods back, nor again
+            // for a timer fired early.
+            Assert.Single(database.Printed().Split('\n'), p => p.StartsWith("plug-in asks: isconnected"));
             Assert.Equal(nextRun, settings().GetAttribute("scantime"));
             XmlElement sent = (XmlElement)database.Config("AutoGapStatistics").SelectSingleNode("AutoGapObject[@description='Reservoir']/Sent");
             Assert.Equal("1", sent.GetAttribute("messages"));
@@ -38,8 +51,9 @@ namespace DalleRex.GapFillUI.Tests
         [Fact]
         public void EntryDueFirstRunsFirst()
         {
-            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily)
-                + TestDatabase.Entry("Lake", "Site", true, TestDatabase.Settings("1.00:00:00", TestDatabase.Today.AddDays(1), "7.00:00:00")));
+            DateTime due;
+            TestDatabase database = new TestDatabase(TestDatabase.Entry("Reservoir", "Site", true, DueDaily(out due))
+                + TestDatabase.Entry("Lake", "Site", true, TestDatabase.Settings("1.00:00:00", due.AddHours(1), "7.00:00:00")));
             database.Start();
 
             Assert.True(TestDatabase.WaitFor(() => Messages(database).Length > 0));
@@ -52,7 +66,8 @@ namespace DalleRex.GapFillUI.Tests
         {
             TestDatabase database = new TestDatabase(null);
             database.Start();
-            database.WriteConfig(TestDatabase.Entry("Lake", "Site", true, DueDaily));
+            DateTime due;
+            database.WriteConfig(TestDatabase.Entry("Lake", "Site", true, DueDaily(out due)));
             ((DataBaseLibrary.DataBase)database.Host.GetAppInfo().Database).Build();
 
             Assert.True(TestDatabase.WaitFor(() => Messages(database).Length > 0));

@@ -66,6 +66,8 @@ namespace DalleRex.GapFillUI.Tests
         [Fact]
         public void ManualTabTakesTheCheckedBranches_AndFillsTheLeavesCheckedThere()
         {
+            // The Gap Fill button works before the tab is shown: its tree holds unchecked copies.
+            Assert.Empty(m_Window.GapFillTree.SelectedItems);
             Child(m_North, "Lake").IsChecked = false;
             m_Window.GapFillVisible = true;
             Assert.True(m_Window.GapFillTreeHasItems);
@@ -81,6 +83,7 @@ namespace DalleRex.GapFillUI.Tests
 
             Assert.True(TestDatabase.WaitFor(() => gaps >= 0));
             Assert.Equal(new[] { "Level", "Flow" }, sent.Select(p => p.PwSettingsObject.Name));
+            Assert.All(sent, p => Assert.True(p.Selected));
             Assert.Equal(1, gaps);
         }
     }
