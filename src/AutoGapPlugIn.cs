@@ -276,8 +276,8 @@ namespace DalleRex.GapFillUI
 					TimeSpan scanScope = TimeSpan.Zero;
 					DateTime scanTime = DateTime.MinValue;
 					// Treat this case as null, because default is true
-					bool? Enabled = false;
-					bool ParentSettings = false;
+					bool? Selected = false;
+					bool OwnSettings = false;
 
 					XmlAttribute attr = node.Attributes[XML_ATTRIBUTE_PARENT_TYPE];
 					if (attr != null)
@@ -308,7 +308,7 @@ namespace DalleRex.GapFillUI
 					{
 						// Handle the null case
 						if (attr.Value == null){
-							Enabled = null;
+							Selected = null;
 						}
 						else // Remain unchanged
 						{
@@ -316,15 +316,15 @@ namespace DalleRex.GapFillUI
 							// An unparsable value leaves value false, so the entry loads as not
 							// selected.
 							bool.TryParse(attr.Value, out value);
-							Enabled = value;
+							Selected = value;
 						}
 								
 					}
 
 					XmlElement childNode = (XmlElement)node.FirstChild;
-					// Assignment inside the condition: ParentSettings is true when own settings
+					// Assignment inside the condition: OwnSettings is true when own settings
 					// exist, which is passed negated to the constructor.
-					if (ParentSettings = (childNode != null)) {
+					if (OwnSettings = (childNode != null)) {
 						attr = childNode.Attributes[XML_ATTRIBUTE_SCAN_FREQUENCY];
 						if (attr != null)
 						{
@@ -346,8 +346,8 @@ namespace DalleRex.GapFillUI
 					
 					if (objPWObject == null)
 						continue;
-					AutoGapSettings settingsNode = new AutoGapSettings(scanCicle, scanTime, scanScope, objPWObject, !ParentSettings);
-					settingsNode.Selected = Enabled;
+					AutoGapSettings settingsNode = new AutoGapSettings(scanCicle, scanTime, scanScope, objPWObject, !OwnSettings);
+					settingsNode.Selected = Selected;
 					m_gapFillCore.SettingsList.Add(settingsNode);
 
 				}
@@ -468,14 +468,14 @@ namespace DalleRex.GapFillUI
 				}
 				// Selected entries whose parent settings allow a run are grouped by time until
 				// due, and only the group due first is queued.
-				var closestTimelessGap =  
+				var entriesByTimeout =  
 					(from p in m_gapFillCore.SettingsList
 					 where p.Selected == true && m_gapFillCore.GetParentSettings(p)
 					select p).ToLookup(p => CalculateTimeout(p), p => p);
 
-				if (closestTimelessGap.Count > 0)
+				if (entriesByTimeout.Count > 0)
 				{
-					var groupedItems = closestTimelessGap.OrderBy(p => p.Key).First();
+					var groupedItems = entriesByTimeout.OrderBy(p => p.Key).First();
 					m_WaitingList.AddRange(groupedItems);
 					// The period of -1 makes the timer fire once; each run re-arms it through
 					// SaveSettings.
