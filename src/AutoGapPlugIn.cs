@@ -381,7 +381,7 @@ namespace DalleRex.GapFillUI
 			{
 				foreach (AutoGapSettings settingsItem in m_gapFillCore.SettingsList)
 				{
-					XmlNode settingsNode = (XmlNode) Parent.AppendChild(XMLInfo.CreateElement(XML_ELEMENT_AUTOGAP_OBJECT));
+					XmlNode settingsNode = Parent.AppendChild(XMLInfo.CreateElement(XML_ELEMENT_AUTOGAP_OBJECT));
 					settingsNode.Attributes.Append(XMLInfo.CreateAttribute(XML_ATTRIBUTE_DESCRIPTION)).Value = settingsItem.PwSettingsObject.Name;
 					settingsNode.Attributes.Append(XMLInfo.CreateAttribute(XML_ATTRIBUTE_TYPE)).Value = settingsItem.PwSettingsObject.DataObjectType.ToString();
 					settingsNode.Attributes.Append(XMLInfo.CreateAttribute(XML_ATTRIBUTE_ENABLED)).Value = settingsItem.Selected.ToString();

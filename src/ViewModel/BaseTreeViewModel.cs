@@ -38,8 +38,7 @@ namespace DalleRex.GapFillUI.ViewModel
         {
             SelectedDatabase = a_GapFillCore.LocalDatabase;
             m_ItemsToUpdate.Clear();
-            Action<DatabaseItemViewModel> AssignSettingsDelegate = AssignExistingSettings;            
-            DatabaseRoot.Add(new RootViewModel(SelectedDatabase.RootPWObject, UpdateSupportVM, AssignSettingsDelegate, a_GapFillCore));            
+            DatabaseRoot.Add(new RootViewModel(SelectedDatabase.RootPWObject, UpdateSupportVM, AssignExistingSettings, a_GapFillCore));            
             if (m_ItemsToUpdate.Count > 0)
             {
                 // Restores each collected node's check state from its saved Selected flag.

@@ -130,7 +130,7 @@ namespace DalleRex.GapFillUI.ViewModel
                             {
                                 m_GapFillTree.DatabaseRoot.Add(
                                     new RootViewModel(m_AutoGapFillTree.DatabaseRoot[0], m_AutoGapFillTree.DatabaseRoot[0].ParentItemViewModel));
-                                (m_GapFillTree.DatabaseRoot[0] as RootViewModel).IsSelected = true;
+                                m_GapFillTree.DatabaseRoot[0].IsSelected = true;
                             }
                             GapFillTreeHasItems = m_GapFillTree.RootHasItems;
                         }
@@ -235,8 +235,7 @@ namespace DalleRex.GapFillUI.ViewModel
 
         private void PopulateTree(GapFillCore objGapFill, PWObject selectedPWObject)
         {
-            Action<DatabaseItemViewModel> UpdateSupportInfo = UpdateSupportViewModel;
-             m_AutoGapFillTree = new AutoGapTreeViewModel(objGapFill, UpdateSupportInfo);
+             m_AutoGapFillTree = new AutoGapTreeViewModel(objGapFill, UpdateSupportViewModel);
            
   
              // Preselects the object the window was opened for.

@@ -122,17 +122,13 @@ namespace DalleRex.GapFillUI.ViewModel
         {
             get
             {
-                DateTime newStartDate = DateTime.Today;
-                newStartDate = newStartDate.AddTicks(-m_UIScope.Ticks);
-                return newStartDate.Date;
+                return DateTime.Today.AddTicks(-m_UIScope.Ticks).Date;
             }
             set
             {
-                DateTime EndDate = DateTime.Today;
-                EndDate = EndDate.Date;
                 // Setting the date rewrites the scope as whole days up to today but raises no
                 // change for Scope.
-                m_UIScope = EndDate.Subtract(value.Date);
+                m_UIScope = DateTime.Today.Subtract(value.Date);
                 OnPropertyChanged("StartDate");
             }
         }
