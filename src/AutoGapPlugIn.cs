@@ -119,13 +119,13 @@ namespace DalleRex.GapFillUI
             m_Exit = true;
 			if (m_AutoGapScheduleTimer != null)
 			{
-				// Change(-1, -1) stops the timer before Dispose so no further callback is queued.
-				m_AutoGapScheduleTimer.Change(-1, -1);
+				// Change(Infinite, Infinite) stops the timer before Dispose so no further callback is queued.
+				m_AutoGapScheduleTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 				m_AutoGapScheduleTimer.Dispose();
 			}
 			if (m_AttemptsToConnect != null)
 			{
-				m_AttemptsToConnect.Change(-1, -1);
+				m_AttemptsToConnect.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 				m_AttemptsToConnect.Dispose();
 			}
 
@@ -455,9 +455,9 @@ namespace DalleRex.GapFillUI
 				// m_Exit is always already false here, since the method returns on true.
 				m_Exit = false;
 				if (m_AutoGapScheduleTimer != null)
-					m_AutoGapScheduleTimer.Change(-1, -1);
+					m_AutoGapScheduleTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 				else
-					m_AutoGapScheduleTimer = new System.Threading.Timer(m_tcStartAutoGap, null, -1, -1);
+					m_AutoGapScheduleTimer = new System.Threading.Timer(m_tcStartAutoGap, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
 				// After five minutes of failed connection the next attempt is pushed out 30
 				// minutes, ignoring the per-entry schedule.
@@ -483,7 +483,7 @@ namespace DalleRex.GapFillUI
 				}
 			}
 			else if (m_AutoGapScheduleTimer != null)
-				m_AutoGapScheduleTimer.Change(-1, -1);
+				m_AutoGapScheduleTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
 		}
 
@@ -507,7 +507,7 @@ namespace DalleRex.GapFillUI
 		{
 			if (isDataManagerConnected()){
 				m_ConnectionFailed = false;
-				m_AutoGapScheduleTimer.Change(-1, -1);
+				m_AutoGapScheduleTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 				// Each entry gets its own event passed with its request; the events are not waited
 				// on here.
 				System.Threading.ManualResetEvent[] doneEvents = new System.Threading.ManualResetEvent[m_WaitingList.Count];
@@ -543,7 +543,7 @@ namespace DalleRex.GapFillUI
 		{
 			if (m_AttemptsToConnect != null)
 			{
-				m_AttemptsToConnect.Change(-1, -1);
+				m_AttemptsToConnect.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 				m_AttemptsToConnect.Dispose();
 			}
 			m_AttemptsToConnect = null;
