@@ -467,11 +467,13 @@ namespace DalleRex.GapFillUI
 					return;
 				}
 				// Selected entries whose parent settings allow a run are grouped by time until
-				// due, and only the group due first is queued.
+				// due, and only the group due first is queued. The clock is read once, so entries
+				// due at one time get one key.
+				DateTime now = DateTime.Now;
 				var entriesByTimeout =  
 					(from p in m_gapFillCore.SettingsList
 					 where p.Selected == true && m_gapFillCore.GetParentSettings(p)
-					select p).ToLookup(p => CalculateTimeout(p), p => p);
+					select p).ToLookup(p => CalculateTimeout(p, now), p => p);
 
 				if (entriesByTimeout.Count > 0)
 				{
@@ -487,15 +489,15 @@ namespace DalleRex.GapFillUI
 
 		}
 
-		private TimeSpan CalculateTimeout(AutoGapSettings objSettings)
+		private TimeSpan CalculateTimeout(AutoGapSettings objSettings, DateTime a_Now)
 		{
 			// A start time already past adds whole periods up to the first run after now. Example:
 			// start 08:00, now 11:00, period 2 h gives -3 h + 2 * 2 h = 1 h. Only a zero period
 			// leaves it past, and zero means run now. The timer drops what is under a millisecond,
 			// so the timeout is rounded up to one: fired early, the run would leave the starting
 			// time as it is and run again at once.
-			long ticks = objSettings.StartingTime.Ticks - DateTime.Now.Ticks;
-			if (objSettings.StartingTime < DateTime.Now && objSettings.Frequency.Ticks > 0) // the next run is whole periods after the starting time
+			long ticks = objSettings.StartingTime.Ticks - a_Now.Ticks;
+			if (objSettings.StartingTime < a_Now && objSettings.Frequency.Ticks > 0) // the next run is whole periods after the starting time
 				ticks += (-ticks / objSettings.Frequency.Ticks + 1) * objSettings.Frequency.Ticks;
 			if (ticks <= 0)
 				return TimeSpan.Zero;
